@@ -1802,5 +1802,244 @@ namespace CalvaRex
                 comPort.Items.Add(ports[i]);
             }
         }
+
+        // Register map of the meters
+        const int addressRegister = 0x000F;  // the meter's own address
+        const int baudRegister = 0x0010;     // code of the baudrate: 1200 << code
+        const int counterRegister = 0x011E;  // PRO75/1250D and Old: energy counter, 32 bits in 0.01 kWh
+        const int itemRegister = 0x1000;     // MF1T and MF4T: item i as a float from itemRegister + 2 * i
+        const int clockRegister = 0x2000;    // MF4T: BCD hours, minutes, seconds, day, month, year
+        const int tariffRegister = 0x2100;   // MF4T: 10 switch points of BCD hours, minutes, 00, tariff
+        // Units of the MF items, in the order of itemMF4T (itemMF1T holds its first 26)
+        static readonly string[] itemUnits = { "V", "V", "V", "Hz", "A", "A", "A", "A", "W", "W", "W", "W", "VA", "VA", "VA", "VA",
+            "var", "var", "var", "var", "", "", "", "", "kWh", "kWh", "kWh", "kWh", "kWh", "kWh", "kWh", "kWh", "kWh", "kWh" };
+
+        // Sends a request and reads its answer; false when the meter did not answer, the CRC failed or it answered with an exception
+        private unsafe bool askMeter(byte* message, int length, byte* answer)
+        {
+            sendMessage(message, length);
+            return receiveMessage(answer) > 0 && *(answer + 1) == *(message + 1);
+        }
+
+        // Reads count registers from register with function 03; the answer's data start at answer + 3
+        private unsafe bool readRegisters(byte meter, int register, int count, byte* answer)
+        {
+            byte* message = stackalloc byte[6];
+            *message = meter;
+            *(message + 1) = 0x03;
+            *(message + 2) = (byte)(register / 256);
+            *(message + 3) = (byte)(register % 256);
+            *(message + 4) = 0x00;
+            *(message + 5) = (byte)count;
+            return askMeter(message, 6, answer);
+        }
+
+        // Writes count registers from register, one with function 06, more with function 10, and checks the echo
+        private unsafe bool writeRegisters(byte meter, int register, int count, byte* data)
+        {
+            byte* message = stackalloc byte[7 + 2 * count];
+            byte* answer = stackalloc byte[260];
+            int length = 7 + 2 * count;
+            *message = meter;
+            *(message + 1) = 0x10;
+            *(message + 2) = (byte)(register / 256);
+            *(message + 3) = (byte)(register % 256);
+            *(message + 4) = 0x00;
+            *(message + 5) = (byte)count;
+            *(message + 6) = (byte)(2 * count);
+            for (int i = 0; i < 2 * count; i++)
+                *(message + 7 + i) = *(data + i);
+            if (count == 1)
+            {
+                *(message + 1) = 0x06;
+                *(message + 4) = *data;
+                *(message + 5) = *(data + 1);
+                length = 6;
+            }
+            if (!askMeter(message, length, answer))
+                return false;
+            for (int i = 2; i < 6; i++)
+                if (*(answer + i) != *(message + i))
+                    return false;
+            return true;
+        }
+
+        private unsafe void ReadMeter()
+        {
+            byte* answer = stackalloc byte[260];
+            byte meter = broadcast1.Checked ? (byte)0 : (byte)meterNumber1.Value;
+            bool counter = meterVersion.SelectedIndex == 0 || meterVersion.SelectedIndex == 3;
+            ComboBox item = meterVersion.SelectedIndex == 1 ? itemMF1T : itemMF4T;
+            if (!readRegisters(meter, counter ? counterRegister : itemRegister + 2 * item.SelectedIndex, 2, answer))
+            {
+                PutLog(1, "Meter " + meter + " did not answer");
+                return;
+            }
+            uint value = (uint)(*(answer + 3) << 24 | *(answer + 4) << 16 | *(answer + 5) << 8 | *(answer + 6));
+            if (meterVersion.SelectedIndex == 3)
+                value = (uint)(*(answer + 6) << 24 | *(answer + 5) << 16 | *(answer + 4) << 8 | *(answer + 3));
+            if (counter)
+                PutLog(1, "Meter " + meter + ": " + (value / 100.0).ToString("0.00") + " kWh");
+            else
+                PutLog(1, ("Meter " + meter + ": " + item.Text + " " + BitConverter.ToSingle(BitConverter.GetBytes(value), 0) + " " + itemUnits[item.SelectedIndex]).TrimEnd());
+        }
+
+        unsafe void ChangeAddress2_Click(object sender, EventArgs e)
+        {
+            byte meter = broadcast2.Checked ? (byte)0 : (byte)meterNumber2.Value;
+            byte* data = stackalloc byte[2];
+            *data = 0;
+            *(data + 1) = (byte)changeMeterNumber2.Value;
+            if (!OpenPort())
+                return;
+            if (writeRegisters(meter, addressRegister, 1, data))
+            {
+                PutLog(2, "Meter " + meter + " changed to address " + changeMeterNumber2.Value);
+                if (autoIncr2.Checked && changeMeterNumber2.Value < changeMeterNumber2.Maximum)
+                    changeMeterNumber2.Value++;
+            }
+            else
+                PutLog(2, "Meter " + meter + " did not answer");
+            ClosePort();
+        }
+
+        unsafe void ChangeBaud3_Click(object sender, EventArgs e)
+        {
+            byte meter = broadcast3.Checked ? (byte)0 : (byte)meterNumber3.Value;
+            byte* data = stackalloc byte[2];
+            if (baudrate3.SelectedIndex < 0)
+            {
+                PutLog(3, "Choose the baudrate to change to");
+                return;
+            }
+            *data = 0;
+            *(data + 1) = (byte)baudrate3.SelectedIndex;
+            if (!OpenPort())
+                return;
+            bool changed = writeRegisters(meter, baudRegister, 1, data);
+            ClosePort();
+            if (changed)
+            {
+                PutLog(3, "Meter " + meter + " changed to " + (1200 << baudrate3.SelectedIndex) + " baud");
+                if (autoUpdate3.Checked)
+                    baudRate.SelectedIndex = baudrate3.SelectedIndex;
+            }
+            else
+                PutLog(3, "Meter " + meter + " did not answer");
+        }
+
+        unsafe void readTime4_Click(object sender, EventArgs e)
+        {
+            byte* answer = stackalloc byte[260];
+            if (!OpenPort())
+                return;
+            if (readRegisters((byte)meterNumber4.Value, clockRegister, 3, answer))
+                datetime4.Value = new DateTime(2000 + hextoint((sbyte)*(answer + 8)), hextoint((sbyte)*(answer + 7)), hextoint((sbyte)*(answer + 6)),
+                    hextoint((sbyte)*(answer + 3)), hextoint((sbyte)*(answer + 4)), hextoint((sbyte)*(answer + 5)));
+            else
+                PutLog(0, "Meter " + meterNumber4.Value + " did not answer");
+            ClosePort();
+        }
+
+        unsafe void writeTime4_Click(object sender, EventArgs e)
+        {
+            DateTime time = datetime4.Value;
+            byte* data = stackalloc byte[6];
+            *data = (byte)inttohex(time.Hour);
+            *(data + 1) = (byte)inttohex(time.Minute);
+            *(data + 2) = (byte)inttohex(time.Second);
+            *(data + 3) = (byte)inttohex(time.Day);
+            *(data + 4) = (byte)inttohex(time.Month);
+            *(data + 5) = (byte)inttohex(time.Year % 100);
+            if (!OpenPort())
+                return;
+            if (!writeRegisters((byte)meterNumber4.Value, clockRegister, 3, data))
+                PutLog(0, "Meter " + meterNumber4.Value + " did not answer");
+            ClosePort();
+        }
+
+        unsafe void readTariff4_Click(object sender, EventArgs e)
+        {
+            byte* answer = stackalloc byte[260];
+            if (!OpenPort())
+                return;
+            if (readRegisters((byte)meterNumber4.Value, tariffRegister, 20, answer))
+                for (int row = 0; row < 10; row++)
+                {
+                    tariffGrid[1, row].Value = hextoint((sbyte)*(answer + 3 + 4 * row)) * 100 + hextoint((sbyte)*(answer + 4 + 4 * row));
+                    tariffGrid[2, row].Value = (int)*(answer + 6 + 4 * row);
+                }
+            else
+                PutLog(0, "Meter " + meterNumber4.Value + " did not answer");
+            ClosePort();
+        }
+
+        unsafe void writeTariff4_Click(object sender, EventArgs e)
+        {
+            byte* data = stackalloc byte[40];
+            for (int row = 0; row < 10; row++)
+            {
+                int time = tonumber(Convert.ToString(tariffGrid[1, row].Value));
+                *(data + 4 * row) = (byte)inttohex(time / 100);
+                *(data + 1 + 4 * row) = (byte)inttohex(time % 100);
+                *(data + 2 + 4 * row) = 0;
+                *(data + 3 + 4 * row) = (byte)tonumber(Convert.ToString(tariffGrid[2, row].Value));
+            }
+            if (!OpenPort())
+                return;
+            if (!writeRegisters((byte)meterNumber4.Value, tariffRegister, 20, data))
+                PutLog(0, "Meter " + meterNumber4.Value + " did not answer");
+            ClosePort();
+        }
+
+        bool scanning = false;
+
+        unsafe void StartStopScan4_Click(object sender, EventArgs e)
+        {
+            byte* answer = stackalloc byte[260];
+            int found = 0;
+            if (scanning)
+            {
+                scanning = false;
+                return;
+            }
+            if (!OpenPort())
+                return;
+            scanning = true;
+            StartStopScan4.Text = "Stop scan";
+            for (int address = scanaddr4.Checked ? 0 : 1; address <= 255 && scanning; address++)
+            {
+                scanBar4.Value = address;
+                if (readRegisters((byte)address, addressRegister, 1, answer))
+                {
+                    PutLog(4, "Meter found at address " + address + ", its address register holds " + *(answer + 4));
+                    found++;
+                }
+                Application.DoEvents();
+            }
+            scanning = false;
+            ClosePort();
+            StartStopScan4.Text = "Start scan";
+            PutLog(4, "Scan ended, " + found + " meters found");
+        }
+
+        unsafe void sendRawCommand_Click(object sender, EventArgs e)
+        {
+            string[] bytes = rawHEXInput.Text.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            byte* message = stackalloc byte[bytes.Length];
+            byte* answer = stackalloc byte[260];
+            for (int i = 0; i < bytes.Length; i++)
+                *(message + i) = Convert.ToByte(bytes[i], 16);
+            if (bytes.Length == 0 || !OpenPort())
+                return;
+            sendMessage(message, bytes.Length, rawChecksum.Checked);
+            receiveMessage(answer);
+            ClosePort();
+        }
+
+        void rawHEXInput_TextChanged(object sender, EventArgs e)
+        {
+            calctool.grouphex(rawHEXInput);
+        }
 	}
 }

@@ -489,5 +489,83 @@ namespace CalvaRex
   {
    Close();
   }
+
+  private void H2I_Click(object sender, System.EventArgs e)
+  {
+   uint value;
+   int1.Text = hexvalue(hex1, out value) ? value.ToString() : "";
+  }
+
+  private void I2H_Click(object sender, System.EventArgs e)
+  {
+   uint value;
+   hex1.Text = uint.TryParse(int1.Text, out value) ? value.ToString("X8") : "";
+  }
+
+  private void H2F_Click(object sender, System.EventArgs e)
+  {
+   uint value;
+   float2.Text = hexvalue(hex2, out value) ? BitConverter.ToSingle(BitConverter.GetBytes(value), 0).ToString() : "";
+  }
+
+  private void F2H_Click(object sender, System.EventArgs e)
+  {
+   float value;
+   hex2.Text = float.TryParse(float2.Text, out value) ? BitConverter.ToUInt32(BitConverter.GetBytes(value), 0).ToString("X8") : "";
+  }
+
+  private void rH2I_Click(object sender, System.EventArgs e)
+  {
+   uint value;
+   int3.Text = hexvalue(hex3, out value) ? reverse(value).ToString() : "";
+  }
+
+  private void rI2H_Click(object sender, System.EventArgs e)
+  {
+   uint value;
+   hex3.Text = uint.TryParse(int3.Text, out value) ? reverse(value).ToString("X8") : "";
+  }
+
+  private void hex1_TextChanged(object sender, System.EventArgs e)
+  {
+   grouphex(hex1);
+  }
+
+  private void hex2_TextChanged(object sender, System.EventArgs e)
+  {
+   grouphex(hex2);
+  }
+
+  private void hex3_TextChanged(object sender, System.EventArgs e)
+  {
+   grouphex(hex3);
+  }
+
+  // The 4 bytes of a HEX field as one number, the first byte most significant; false when it doesn't hold 4 bytes
+  private static bool hexvalue(TextBox hex, out uint value)
+  {
+   string digits = hex.Text.Replace(" ", "");
+   return uint.TryParse(digits, System.Globalization.NumberStyles.HexNumber, null, out value) & digits.Length == 8;
+  }
+
+  // The same 4 bytes in reverse order
+  private static uint reverse(uint value)
+  {
+   return (value >> 24) | ((value >> 8) & 0xFF00) | ((value << 8) & 0xFF0000) | (value << 24);
+  }
+
+  // Keeps a HEX field grouped in bytes as the logs show them ("XX XX XX"), the caret at the end
+  internal static void grouphex(TextBox hex)
+  {
+   string digits = hex.Text.Replace(" ", "").ToUpper();
+   string text = "";
+   for (int i = 0; i < digits.Length; i++)
+    text += (i > 0 & i % 2 == 0 ? " " : "") + digits[i];
+   if (hex.Text != text)
+   {
+    hex.Text = text;
+    hex.SelectionStart = text.Length;
+   }
+  }
  }
 }
