@@ -1839,22 +1839,25 @@ namespace CalvaRex
         {
             byte* message = stackalloc byte[7 + 2 * count];
             byte* answer = stackalloc byte[260];
-            int length = 7 + 2 * count;
+            int length = 6;
             *message = meter;
-            *(message + 1) = 0x10;
             *(message + 2) = (byte)(register / 256);
             *(message + 3) = (byte)(register % 256);
-            *(message + 4) = 0x00;
-            *(message + 5) = (byte)count;
-            *(message + 6) = (byte)(2 * count);
-            for (int i = 0; i < 2 * count; i++)
-                *(message + 7 + i) = *(data + i);
             if (count == 1)
             {
                 *(message + 1) = 0x06;
                 *(message + 4) = *data;
                 *(message + 5) = *(data + 1);
-                length = 6;
+            }
+            else
+            {
+                *(message + 1) = 0x10;
+                *(message + 4) = 0x00;
+                *(message + 5) = (byte)count;
+                *(message + 6) = (byte)(2 * count);
+                for (int i = 0; i < 2 * count; i++)
+                    *(message + 7 + i) = *(data + i);
+                length = 7 + 2 * count;
             }
             if (!askMeter(message, length, answer))
                 return false;
@@ -1875,9 +1878,9 @@ namespace CalvaRex
                 PutLog(1, "Meter " + meter + " did not answer");
                 return;
             }
-            uint value = (uint)(*(answer + 3) << 24 | *(answer + 4) << 16 | *(answer + 5) << 8 | *(answer + 6));
-            if (meterVersion.SelectedIndex == 3)
-                value = (uint)(*(answer + 6) << 24 | *(answer + 5) << 16 | *(answer + 4) << 8 | *(answer + 3));
+            uint value = meterVersion.SelectedIndex == 3
+                ? (uint)(*(answer + 6) << 24 | *(answer + 5) << 16 | *(answer + 4) << 8 | *(answer + 3))
+                : (uint)(*(answer + 3) << 24 | *(answer + 4) << 16 | *(answer + 5) << 8 | *(answer + 6));
             if (counter)
                 PutLog(1, "Meter " + meter + ": " + (value / 100.0).ToString("0.00") + " kWh");
             else
