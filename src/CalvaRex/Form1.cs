@@ -1267,6 +1267,8 @@ namespace CalvaRex
             {
                 try
                 {
+                    if (modbusTCP != null && modbusTCP.Connected)
+                        throw new InvalidOperationException("The TCP connection is in use");
                     modbusTCP = new TcpClient();
                     modbusTCP.ReceiveBufferSize = 256;
                     modbusTCP.SendBufferSize = 256;
@@ -1281,7 +1283,11 @@ namespace CalvaRex
                     MessageBox.Show("The selected TCP host/port cannot be opened", "TCP error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return false;
                 }
+                for (int i = 0; i < tabs.TabCount; i++)
+				if (tabs.SelectedIndex != i)
+					tabs.TabPages[i].Enabled = false;
             }
+            modbusSelector.Enabled = false;
             return true;
         }
 
@@ -1300,7 +1306,10 @@ namespace CalvaRex
             {
                 if (modbusTCP.Connected)
 				modbusTCP.Close();
+                for (int i = 0; i < tabs.TabCount; i++)
+				tabs.TabPages[i].Enabled = true;
             }
+            modbusSelector.Enabled = true;
         }
 
         protected ushort tcptransaction = 0;
@@ -1353,10 +1362,25 @@ namespace CalvaRex
                 length += 2; /* Add CRC */
 			}
 			PutLog(0, "Out - "+outstr);
+			try
+			{
 			if (tcp)
 			modbusTCP.GetStream().Write(output, 0, length+6);
 			else
 			serialPort.Write(output, 0, length);
+			}
+			catch(TimeoutException)
+			{
+				PutLog(0, "Out - Timeout on write");
+			}
+			catch(IOException)
+			{
+				PutLog(0, "Out - Connection lost on write");
+			}
+			catch(InvalidOperationException)
+			{
+				PutLog(0, "Out - Connection lost on write");
+			}
 		}
 		
 		private unsafe void sendMessage(byte* message, int length)
@@ -1476,6 +1500,11 @@ namespace CalvaRex
 			catch(IOException)
 			{
 				PutLog(0, "In - Timeout on read");
+				return 0;
+			}
+			catch(InvalidOperationException)
+			{
+				PutLog(0, "In - Connection lost on read");
 				return 0;
 			}
 		}
