@@ -1256,9 +1256,6 @@ namespace CalvaRex
                     MessageBox.Show("The selected serial port cannot be opened", "Serial port error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				    return false;
                 }
-                for (int i = 0; i < tabs.TabCount; i++)
-				if (tabs.SelectedIndex != i)
-					tabs.TabPages[i].Enabled = false;
                 comPort.Enabled = false;
 			    baudRate.Enabled = false;
 			    meterVersion.Enabled = false;
@@ -1283,10 +1280,10 @@ namespace CalvaRex
                     MessageBox.Show("The selected TCP host/port cannot be opened", "TCP error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return false;
                 }
-                for (int i = 0; i < tabs.TabCount; i++)
+            }
+            for (int i = 0; i < tabs.TabCount; i++)
 				if (tabs.SelectedIndex != i)
 					tabs.TabPages[i].Enabled = false;
-            }
             modbusSelector.Enabled = false;
             return true;
         }
@@ -1296,8 +1293,6 @@ namespace CalvaRex
             if (modbusSelector.SelectedIndex == 0)
             {
                 serialPort.Close();
-                for (int i = 0; i < tabs.TabCount; i++)
-				tabs.TabPages[i].Enabled = true;
                 comPort.Enabled = true;
 			    baudRate.Enabled = true;
 			    meterVersion.Enabled = true;
@@ -1306,9 +1301,9 @@ namespace CalvaRex
             {
                 if (modbusTCP.Connected)
 				modbusTCP.Close();
-                for (int i = 0; i < tabs.TabCount; i++)
-				tabs.TabPages[i].Enabled = true;
             }
+            for (int i = 0; i < tabs.TabCount; i++)
+				tabs.TabPages[i].Enabled = true;
             modbusSelector.Enabled = true;
         }
 
