@@ -52,7 +52,7 @@ namespace CalvaRex
 		private System.Windows.Forms.NumericUpDown meterNumber2;
 		private System.Windows.Forms.NumericUpDown changeMeterNumber2;
 		private System.Windows.Forms.NumericUpDown meterNumber3;
-		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.Button clearLogs;
 		private System.Windows.Forms.Label lblVersion;
 		private System.Windows.Forms.ComboBox meterVersion;
 		private System.Windows.Forms.Label lblItem;
@@ -171,7 +171,7 @@ namespace CalvaRex
 			this.lblBaud = new System.Windows.Forms.Label();
 			this.serialPort = new System.IO.Ports.SerialPort(this.components);
 			this.readTime = new System.Windows.Forms.Timer(this.components);
-			this.button1 = new System.Windows.Forms.Button();
+			this.clearLogs = new System.Windows.Forms.Button();
 			this.lblVersion = new System.Windows.Forms.Label();
 			this.meterVersion = new System.Windows.Forms.ComboBox();
 			this.sendRawCommand = new System.Windows.Forms.Button();
@@ -454,7 +454,7 @@ namespace CalvaRex
 			0,
 			0,
 			0});
-			this.changeMeterNumber2.ValueChanged += new System.EventHandler(this.numericUpDown2_ValueChanged);
+			this.changeMeterNumber2.ValueChanged += new System.EventHandler(this.changeMeterNumber2_ValueChanged);
 			// 
 			// meterNumber2
 			// 
@@ -961,15 +961,15 @@ namespace CalvaRex
 			this.readTime.Interval = 1000;
 			this.readTime.Tick += new System.EventHandler(this.readTime_Tick);
 			// 
-			// button1
+			// clearLogs
 			// 
-			this.button1.Location = new System.Drawing.Point(350, 5);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(52, 37);
-			this.button1.TabIndex = 9;
-			this.button1.Text = "Clear logs";
-			this.button1.UseVisualStyleBackColor = true;
-			this.button1.Click += new System.EventHandler(this.button1_Click);
+			this.clearLogs.Location = new System.Drawing.Point(350, 5);
+			this.clearLogs.Name = "clearLogs";
+			this.clearLogs.Size = new System.Drawing.Size(52, 37);
+			this.clearLogs.TabIndex = 9;
+			this.clearLogs.Text = "Clear logs";
+			this.clearLogs.UseVisualStyleBackColor = true;
+			this.clearLogs.Click += new System.EventHandler(this.clearLogs_Click);
 			// 
 			// lblVersion
 			// 
@@ -1120,7 +1120,7 @@ namespace CalvaRex
 			this.Controls.Add(this.sendRawCommand);
 			this.Controls.Add(this.meterVersion);
 			this.Controls.Add(this.lblVersion);
-			this.Controls.Add(this.button1);
+			this.Controls.Add(this.clearLogs);
 			this.Controls.Add(this.lblBaud);
 			this.Controls.Add(this.lblComport);
 			this.Controls.Add(this.showHideDebug);
@@ -1575,7 +1575,7 @@ namespace CalvaRex
 				}
 			}
 		}
-		void numericUpDown2_ValueChanged(object sender, EventArgs e)
+		void changeMeterNumber2_ValueChanged(object sender, EventArgs e)
 		{
 		}
 		
@@ -1589,7 +1589,7 @@ namespace CalvaRex
 			serialPort.BaudRate = (1 << baudRate.SelectedIndex)*1200;
 		}
 
-        void button1_Click(object sender, EventArgs e)
+        void clearLogs_Click(object sender, EventArgs e)
 		{
 			logbox1.Items.Clear();
 			logbox2.Items.Clear();

@@ -7,12 +7,12 @@ namespace CalvaRex
 {
  public partial class calctool : System.Windows.Forms.Form
  {
-  private System.Windows.Forms.TabControl tabControl1;
+  private System.Windows.Forms.TabControl tabs;
   private System.Windows.Forms.TabPage hexInt;
-  private System.Windows.Forms.Button button1;
+  private System.Windows.Forms.Button closeButton;
   private System.Windows.Forms.TabPage hexFl;
 
-  private Label label2;
+  private Label lblint1;
   private TextBox int1;
   private Button I2H;
   private Button H2I;
@@ -20,7 +20,7 @@ namespace CalvaRex
   private TextBox hex1;
   private TabPage revhexInt;
   private Label lblhex2;
-  private Label lblhex4;
+  private Label lblhex3;
   private TextBox hex2;
   private TextBox hex3;
   private Button H2F;
@@ -64,9 +64,9 @@ namespace CalvaRex
   /// the contents of this method with the code editor.
   /// </summary>
   private void InitializeComponent() {
-            this.tabControl1 = new System.Windows.Forms.TabControl();
+            this.tabs = new System.Windows.Forms.TabControl();
             this.hexInt = new System.Windows.Forms.TabPage();
-            this.label2 = new System.Windows.Forms.Label();
+            this.lblint1 = new System.Windows.Forms.Label();
             this.int1 = new System.Windows.Forms.TextBox();
             this.I2H = new System.Windows.Forms.Button();
             this.H2I = new System.Windows.Forms.Button();
@@ -85,28 +85,28 @@ namespace CalvaRex
             this.int3 = new System.Windows.Forms.TextBox();
             this.rH2I = new System.Windows.Forms.Button();
             this.hex3 = new System.Windows.Forms.TextBox();
-            this.lblhex4 = new System.Windows.Forms.Label();
-            this.button1 = new System.Windows.Forms.Button();
-            this.tabControl1.SuspendLayout();
+            this.lblhex3 = new System.Windows.Forms.Label();
+            this.closeButton = new System.Windows.Forms.Button();
+            this.tabs.SuspendLayout();
             this.hexInt.SuspendLayout();
             this.hexFl.SuspendLayout();
             this.revhexInt.SuspendLayout();
             this.SuspendLayout();
             // 
-            // tabControl1
+            // tabs
             // 
-            this.tabControl1.Controls.Add(this.hexInt);
-            this.tabControl1.Controls.Add(this.hexFl);
-            this.tabControl1.Controls.Add(this.revhexInt);
-            this.tabControl1.Location = new System.Drawing.Point(12, 12);
-            this.tabControl1.Name = "tabControl1";
-            this.tabControl1.SelectedIndex = 0;
-            this.tabControl1.Size = new System.Drawing.Size(213, 162);
-            this.tabControl1.TabIndex = 1;
+            this.tabs.Controls.Add(this.hexInt);
+            this.tabs.Controls.Add(this.hexFl);
+            this.tabs.Controls.Add(this.revhexInt);
+            this.tabs.Location = new System.Drawing.Point(12, 12);
+            this.tabs.Name = "tabs";
+            this.tabs.SelectedIndex = 0;
+            this.tabs.Size = new System.Drawing.Size(213, 162);
+            this.tabs.TabIndex = 1;
             // 
             // hexInt
             // 
-            this.hexInt.Controls.Add(this.label2);
+            this.hexInt.Controls.Add(this.lblint1);
             this.hexInt.Controls.Add(this.int1);
             this.hexInt.Controls.Add(this.I2H);
             this.hexInt.Controls.Add(this.H2I);
@@ -120,14 +120,14 @@ namespace CalvaRex
             this.hexInt.Text = "HEX to Int";
             this.hexInt.UseVisualStyleBackColor = true;
             // 
-            // label2
+            // lblint1
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(16, 84);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(81, 13);
-            this.label2.TabIndex = 5;
-            this.label2.Text = "Integer notation";
+            this.lblint1.AutoSize = true;
+            this.lblint1.Location = new System.Drawing.Point(16, 84);
+            this.lblint1.Name = "lblint1";
+            this.lblint1.Size = new System.Drawing.Size(81, 13);
+            this.lblint1.TabIndex = 5;
+            this.lblint1.Text = "Integer notation";
             // 
             // int1
             // 
@@ -252,7 +252,7 @@ namespace CalvaRex
             this.revhexInt.Controls.Add(this.int3);
             this.revhexInt.Controls.Add(this.rH2I);
             this.revhexInt.Controls.Add(this.hex3);
-            this.revhexInt.Controls.Add(this.lblhex4);
+            this.revhexInt.Controls.Add(this.lblhex3);
             this.revhexInt.Location = new System.Drawing.Point(4, 22);
             this.revhexInt.Name = "revhexInt";
             this.revhexInt.Size = new System.Drawing.Size(205, 136);
@@ -306,37 +306,37 @@ namespace CalvaRex
             this.hex3.TextChanged += new System.EventHandler(this.hex3_TextChanged);
             this.hex3.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.hex3_KeyPress);
             // 
-            // lblhex4
+            // lblhex3
             // 
-            this.lblhex4.AutoSize = true;
-            this.lblhex4.Location = new System.Drawing.Point(18, 13);
-            this.lblhex4.Name = "lblhex4";
-            this.lblhex4.Size = new System.Drawing.Size(72, 13);
-            this.lblhex4.TabIndex = 2;
-            this.lblhex4.Text = "HEX (4 bytes)";
+            this.lblhex3.AutoSize = true;
+            this.lblhex3.Location = new System.Drawing.Point(18, 13);
+            this.lblhex3.Name = "lblhex3";
+            this.lblhex3.Size = new System.Drawing.Size(72, 13);
+            this.lblhex3.TabIndex = 2;
+            this.lblhex3.Text = "HEX (4 bytes)";
             // 
-            // button1
+            // closeButton
             // 
-            this.button1.Location = new System.Drawing.Point(134, 180);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(87, 35);
-            this.button1.TabIndex = 2;
-            this.button1.Text = "Close";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.closeButton.Location = new System.Drawing.Point(134, 180);
+            this.closeButton.Name = "closeButton";
+            this.closeButton.Size = new System.Drawing.Size(87, 35);
+            this.closeButton.TabIndex = 2;
+            this.closeButton.Text = "Close";
+            this.closeButton.UseVisualStyleBackColor = true;
+            this.closeButton.Click += new System.EventHandler(this.closeButton_Click);
             // 
             // calctool
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(242, 228);
-            this.Controls.Add(this.button1);
-            this.Controls.Add(this.tabControl1);
+            this.Controls.Add(this.closeButton);
+            this.Controls.Add(this.tabs);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
             this.Name = "calctool";
             this.Text = "HEX value calculator";
             this.Load += new System.EventHandler(this.calctool_Load);
-            this.tabControl1.ResumeLayout(false);
+            this.tabs.ResumeLayout(false);
             this.hexInt.ResumeLayout(false);
             this.hexInt.PerformLayout();
             this.hexFl.ResumeLayout(false);
@@ -485,7 +485,7 @@ namespace CalvaRex
    }
   }
 
-  private void button1_Click(object sender, System.EventArgs e)
+  private void closeButton_Click(object sender, System.EventArgs e)
   {
    Close();
   }
