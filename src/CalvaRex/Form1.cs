@@ -1176,8 +1176,7 @@ namespace CalvaRex
 			itemMF4T.SelectedIndex = 0;
             for (int loop = 1; loop <= 10; loop++)
             {
-                object[] cols = { loop, "0", "1" };
-				tariffGrid.Rows.Add(cols);
+				tariffGrid.Rows.Add(loop, "0", "1");
 			}
 		}
 		void showHideDebug_Click(object sender, EventArgs e)
@@ -1196,15 +1195,15 @@ namespace CalvaRex
 		
 		void broadcast1_CheckedChanged(object sender, EventArgs e)
 		{
-			meterNumber1.Enabled = broadcast1.Checked ? false : true;
+			meterNumber1.Enabled = !broadcast1.Checked;
 		}
 		void broadcast2_CheckedChanged(object sender, EventArgs e)
 		{
-			meterNumber2.Enabled = broadcast2.Checked ? false : true;
+			meterNumber2.Enabled = !broadcast2.Checked;
 		}
 		void broadcast3_CheckedChanged(object sender, EventArgs e)
 		{
-			meterNumber3.Enabled = broadcast3.Checked ? false : true;
+			meterNumber3.Enabled = !broadcast3.Checked;
 		}
 		
 		void autoRead1_CheckedChanged(object sender, EventArgs e)
@@ -1311,18 +1310,12 @@ namespace CalvaRex
 
         private unsafe void sendMessage(byte* message, int length, Boolean checksum)
         {
-            byte[] output = null;
+            byte[] output = new byte[128];
 			int loop;
-			string outstr = null;
+			string outstr = "";
 			ushort crc = 0xFFFF;
 
-            bool tcp;
-            output = new byte[128];
-			outstr = "";
-            if (modbusSelector.SelectedIndex == 0)
-            tcp = false;
-            else
-            tcp = true;
+            bool tcp = modbusSelector.SelectedIndex != 0;
             if (tcp)
             {
                 checksum = false;
@@ -1393,10 +1386,9 @@ namespace CalvaRex
 		
 		private unsafe int receiveMessage(byte* readBytes)
 		{
-            string outstr = null;
+            string outstr = "";
 			ushort crc = 0xFFFF;
 			ushort i_crc;
-			outstr = "";
 			try
 			{
 			    if (modbusSelector.SelectedIndex != 0)
@@ -1461,7 +1453,7 @@ namespace CalvaRex
 					amount = 3;
 				    }
 				    else
-				    amount = (byte)*(readBytes+2);
+				    amount = *(readBytes+2);
 				    for (byte i = 0; i < amount+2; i++)
 				    *(readBytes+(i+3)) = (byte)ReadByte();
 
@@ -1506,32 +1498,26 @@ namespace CalvaRex
 		
 		private void PutLog(int logbox, string message)
 		{
-		    DateTime dt;
 			switch (logbox)
 			{
 				case 0: 
-				dt = DateTime.Now;
-				debugBox.Items.Add(dt.ToString()+" - "+message);
+				debugBox.Items.Add(DateTime.Now.ToString()+" - "+message);
 				debugBox.SelectedIndex = (debugBox.Items.Count-1);
 				break;
 				case 1:
-				dt = DateTime.Now;
-				logbox1.Items.Add(dt.ToString()+" - "+message);
+				logbox1.Items.Add(DateTime.Now.ToString()+" - "+message);
 				logbox1.SelectedIndex = (logbox1.Items.Count-1);
 				break;
 				case 2:
-				dt = DateTime.Now;
-				logbox2.Items.Add(dt.ToString()+" - "+message);
+				logbox2.Items.Add(DateTime.Now.ToString()+" - "+message);
 				logbox2.SelectedIndex = (logbox2.Items.Count-1);
 				break;
 				case 3:
-				dt = DateTime.Now;
-				logbox3.Items.Add(dt.ToString()+" - "+message);
+				logbox3.Items.Add(DateTime.Now.ToString()+" - "+message);
 				logbox3.SelectedIndex = (logbox3.Items.Count-1);
 				break;
 				case 4:
-				dt = DateTime.Now;
-				logbox4.Items.Add(dt.ToString()+" - "+message);
+				logbox4.Items.Add(DateTime.Now.ToString()+" - "+message);
 				logbox4.SelectedIndex = (logbox4.Items.Count-1);
 				break;
 			}
@@ -1540,10 +1526,9 @@ namespace CalvaRex
 		
 		void ReadMeter1_Click(object sender, EventArgs e)
 		{
-			bool started = true;
 			if (autoRead1.Checked)
 			{
-				if (readTime.Enabled != started)
+				if (!readTime.Enabled)
 				{
                     if (OpenPort())
                     {
@@ -1709,7 +1694,7 @@ namespace CalvaRex
                 if (input[i] >= '0' && input[i] <= '9')
                 {
                     result *= 10;
-                    result += ((sbyte)input[i] - 48);
+                    result += input[i] - '0';
                 }
             }
             return result;
@@ -1759,8 +1744,7 @@ namespace CalvaRex
         
         void displayPCTime4_Click(object sender, EventArgs e)
         {
-            DateTime newtime = DateTime.Now;
-            datetime4.Value = newtime;
+            datetime4.Value = DateTime.Now;
         }
         
         void extra_Click(object sender, EventArgs e)
@@ -1792,19 +1776,15 @@ namespace CalvaRex
         
         void modbusSelector_SelectedIndexChanged(object sender, EventArgs e)
         {
-		    bool type;
-            if (modbusSelector.SelectedIndex == 0)
-            type = true;
-            else
-            type = false;
-            lblComport.Visible = type;
-            comPort.Visible = type;
-            lblBaud.Visible = type;
-            baudRate.Visible = type;
-            lblPort.Visible = !type;
-            portNum.Visible = !type;
-            lblHost.Visible = !type;
-            hostName.Visible = !type;
+		    bool rtu = modbusSelector.SelectedIndex == 0;
+            lblComport.Visible = rtu;
+            comPort.Visible = rtu;
+            lblBaud.Visible = rtu;
+            baudRate.Visible = rtu;
+            lblPort.Visible = !rtu;
+            portNum.Visible = !rtu;
+            lblHost.Visible = !rtu;
+            hostName.Visible = !rtu;
         }
         
         void comPort_DropDown(object sender, EventArgs e)

@@ -389,7 +389,7 @@ namespace CalvaRex
     // Accept Key chars 0-9 , a-f, A-F
     if((e.KeyChar>=0x61)&(e.KeyChar<=0x66))
     {
-     e.KeyChar = (char)char.ToUpper(e.KeyChar);
+     e.KeyChar = char.ToUpper(e.KeyChar);
     }
     else
     {
@@ -422,7 +422,7 @@ namespace CalvaRex
     // Accept Key chars 0-9 , a-f, A-F
     if((e.KeyChar>=0x61)&(e.KeyChar<=0x66))
     {
-     e.KeyChar = (char)char.ToUpper(e.KeyChar);
+     e.KeyChar = char.ToUpper(e.KeyChar);
     }
     else
     {
@@ -455,7 +455,7 @@ namespace CalvaRex
     // Accept Key chars 0-9 , a-f, A-F
     if((e.KeyChar>=0x61)&(e.KeyChar<=0x66))
     {
-     e.KeyChar = (char)char.ToUpper(e.KeyChar);
+     e.KeyChar = char.ToUpper(e.KeyChar);
     }
     else
     {
