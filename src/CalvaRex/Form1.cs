@@ -1675,13 +1675,13 @@ namespace CalvaRex
             
         }
         
-        int hextoint(sbyte input)
+        int bcdtoint(sbyte input)
         {
             int result = (input % 16) + ((input / 16) * 10);
             return result;
         }
         
-        sbyte inttohex(int input)
+        sbyte inttobcd(int input)
         {
             sbyte result = (sbyte)((input % 10) + ((input/10) * 16));
             return result;
@@ -1941,8 +1941,8 @@ namespace CalvaRex
             if (!OpenPort())
                 return;
             if (readRegisters((byte)meterNumber4.Value, clockRegister, 3, answer))
-                datetime4.Value = new DateTime(2000 + hextoint((sbyte)*(answer + 8)), hextoint((sbyte)*(answer + 7)), hextoint((sbyte)*(answer + 6)),
-                    hextoint((sbyte)*(answer + 3)), hextoint((sbyte)*(answer + 4)), hextoint((sbyte)*(answer + 5)));
+                datetime4.Value = new DateTime(2000 + bcdtoint((sbyte)*(answer + 8)), bcdtoint((sbyte)*(answer + 7)), bcdtoint((sbyte)*(answer + 6)),
+                    bcdtoint((sbyte)*(answer + 3)), bcdtoint((sbyte)*(answer + 4)), bcdtoint((sbyte)*(answer + 5)));
             else
                 PutLog(0, "Meter " + meterNumber4.Value + " did not answer");
             ClosePort();
@@ -1952,12 +1952,12 @@ namespace CalvaRex
         {
             DateTime time = datetime4.Value;
             byte* data = stackalloc byte[6];
-            *data = (byte)inttohex(time.Hour);
-            *(data + 1) = (byte)inttohex(time.Minute);
-            *(data + 2) = (byte)inttohex(time.Second);
-            *(data + 3) = (byte)inttohex(time.Day);
-            *(data + 4) = (byte)inttohex(time.Month);
-            *(data + 5) = (byte)inttohex(time.Year % 100);
+            *data = (byte)inttobcd(time.Hour);
+            *(data + 1) = (byte)inttobcd(time.Minute);
+            *(data + 2) = (byte)inttobcd(time.Second);
+            *(data + 3) = (byte)inttobcd(time.Day);
+            *(data + 4) = (byte)inttobcd(time.Month);
+            *(data + 5) = (byte)inttobcd(time.Year % 100);
             if (!OpenPort())
                 return;
             if (!writeRegisters((byte)meterNumber4.Value, clockRegister, 3, data))
@@ -1973,7 +1973,7 @@ namespace CalvaRex
             if (readRegisters((byte)meterNumber4.Value, tariffRegister, 20, answer))
                 for (int row = 0; row < 10; row++)
                 {
-                    tariffGrid[1, row].Value = hextoint((sbyte)*(answer + 3 + 4 * row)) * 100 + hextoint((sbyte)*(answer + 4 + 4 * row));
+                    tariffGrid[1, row].Value = bcdtoint((sbyte)*(answer + 3 + 4 * row)) * 100 + bcdtoint((sbyte)*(answer + 4 + 4 * row));
                     tariffGrid[2, row].Value = (int)*(answer + 6 + 4 * row);
                 }
             else
@@ -1987,8 +1987,8 @@ namespace CalvaRex
             for (int row = 0; row < 10; row++)
             {
                 int time = tonumber(Convert.ToString(tariffGrid[1, row].Value));
-                *(data + 4 * row) = (byte)inttohex(time / 100);
-                *(data + 1 + 4 * row) = (byte)inttohex(time % 100);
+                *(data + 4 * row) = (byte)inttobcd(time / 100);
+                *(data + 1 + 4 * row) = (byte)inttobcd(time % 100);
                 *(data + 2 + 4 * row) = 0;
                 *(data + 3 + 4 * row) = (byte)tonumber(Convert.ToString(tariffGrid[2, row].Value));
             }
